@@ -1,0 +1,9 @@
+namespace Roomba_Simulator
+{
+    public enum WaitType
+    {
+        Distance,
+        Rotation,
+        Time,
+    };
+}
