@@ -55,7 +55,7 @@ namespace EclipsePluginInstaller
             {
                 if (pyFolderDlg.ShowDialog() != DialogResult.OK)
                     return;
-                if (File.Exists (pyFolderDlg.SelectedPath+"\\python.exe"))
+                if (File.Exists (Path.Combine(pyFolderDlg.SelectedPath, "python.exe")))
                 {
                     createPath = pyFolderDlg.SelectedPath;
                     break;
@@ -67,7 +67,7 @@ namespace EclipsePluginInstaller
             if (createPath != "")
             {
                 SaveCreateInstallPathRegistryValue(createPath);
-                createPath += "\\Lib\\site-packages\\create.py";
+                createPath = Path.Combine(createPath, "Lib", "site-packages", "create.py");
                 SaveByteArray(CreateInstaller.Properties.Resources.create, createPath);
             }
             else
@@ -86,8 +86,8 @@ namespace EclipsePluginInstaller
                 {
                     try
                     {
-                        File.Delete(createPath + "\\Lib\\site-packages\\create.py");
-                        File.Delete(createPath + "\\Lib\\site-packages\\create.pyc");
+                        File.Delete(Path.Combine(createPath, "Lib", "site-packages", "create.py"));
+                        File.Delete(Path.Combine(createPath, "Lib", "site-packages", "create.pyc"));
                         break;
                     }
                     catch (IOException)
