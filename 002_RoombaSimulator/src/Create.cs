@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Sanford.Multimedia.Midi;
-using Sanford.Multimedia.Midi.Score;
-using Sanford.Multimedia.Midi.Score.Tracks;
 using Microsoft.DirectX.Direct3D;
 using Microsoft.DirectX;
 using System.Runtime.InteropServices;
@@ -12,11 +10,10 @@ using System.Drawing.Drawing2D;
 using System.Timers;
 using System.IO.Ports;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
 using System.ComponentModel;
 using System.Threading;
 using System.Drawing;
-using SimulatorNamespace;
+using SimulatorNamespace = Roomba_Simulator;
 
 namespace Roomba_Simulator
 {
@@ -358,13 +355,13 @@ namespace Roomba_Simulator
             }
             else if (RobotRadius > 1) //rotate to the left
             {
-                RightWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (SimulatorNamespace.Environment.Robot.AxleLength / 2));
+                RightWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (Robot.DIST_BETWEEN_WHEELS / 2));
                 LeftWheelSpeed = (2 * RobotVelocity) - RightWheelSpeed;
             }
             else
             {
                 RobotRadius = Math.Abs(RobotRadius);
-                LeftWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (SimulatorNamespace.Environment.Robot.AxleLength / 2));
+                LeftWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (Robot.DIST_BETWEEN_WHEELS / 2));
                 RightWheelSpeed = (2 * RobotVelocity) - LeftWheelSpeed;
             }
             SimulatorNamespace.Environment.Robot.SetSpeed(RightWheelSpeed, LeftWheelSpeed);

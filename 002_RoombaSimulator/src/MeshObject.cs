@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Sanford.Multimedia.Midi;
-using Sanford.Multimedia.Midi.Score;
-using Sanford.Multimedia.Midi.Score.Tracks;
 using Microsoft.DirectX.Direct3D;
 using System.Reflection;
 using Microsoft.DirectX;
@@ -10,8 +8,6 @@ using System.Drawing.Drawing2D;
 using System.Timers;
 using System.IO.Ports;
 using ICSharpCode.SharpZipLib.Zip;
-using ICSharpCode.SharpZipLib.Checksums;
-using SimulatorNamespace;
 
 namespace Roomba_Simulator
 {
