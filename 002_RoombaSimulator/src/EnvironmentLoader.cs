@@ -30,9 +30,9 @@ namespace Roomba_Simulator
             //Get the path to the current executing assembly
             string CurrentDirectory = System.Reflection.Assembly.GetExecutingAssembly().Location;
             //Remove the file name
-            CurrentDirectory = CurrentDirectory.Substring( 0, CurrentDirectory.LastIndexOf( "\\" ) );
+            CurrentDirectory = Path.GetDirectoryName( CurrentDirectory );
             //Set the environment path
-            string EnvironmentPath = CurrentDirectory + "\\CurrentEnvironment\\";
+            string EnvironmentPath = Path.Combine( CurrentDirectory, "CurrentEnvironment" ) + Path.DirectorySeparatorChar;
 
             //Unzip the environment files into the current environment folder
             UnZipFiles( ZipPath, EnvironmentPath );

@@ -44,7 +44,7 @@ namespace Roomba_Simulator
 
 			FloorTex = new QueryableTexture(Path);
 
-			FloorMesh = new MeshObject(System.Windows.Forms.Application.StartupPath + "\\Resources\\Models\\Roomba Environment.x", 0.0f);
+			FloorMesh = new MeshObject(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "Resources", "Models", "Roomba Environment.x"), 0.0f);
 			FloorMesh.SetScale(width / 10, 1, height / 10);
 			Graphics.SceneObjects.Add(FloorMesh);
 

@@ -181,7 +181,7 @@ namespace Roomba_Simulator
         /// Constructor for robot
         /// </summary>
         public Robot()
-            : base(Assembly.GetExecutingAssembly().Location.Substring(0, Assembly.GetExecutingAssembly().Location.LastIndexOf('\\')) + "\\Resources\\Models\\Roomba.x", 0)
+            : base(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Resources", "Models", "Roomba.x"), 0)
         { for (int i = 0; i < Lights.Length; ++i) Lights[i] = Color.Black;
             SetRotationMatrix(Matrix.RotationY((float)(Math.PI / 2)));
             InitializeDictionary();

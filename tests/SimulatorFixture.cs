@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using Roomba_Simulator;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The simulator started as its Program starts it, on a thread of its own, shared by the simulator tests.
+    /// </summary>
+    public class SimulatorFixture : IDisposable
+    {
+        public readonly MainWindow Window;
+        private readonly Thread WindowThread;
+
+        // What the window showed once it had started.
+        public readonly string StartTitle;
+        public readonly decimal[] StartPose;
+
+        public SimulatorFixture()
+        {
+            WindowThread = new Thread(() => typeof(MainWindow).Assembly.EntryPoint.Invoke(null, null));
+            WindowThread.SetApartmentState(ApartmentState.STA);
+            WindowThread.Start();
+            WaitFor(() => Application.OpenForms.OfType<MainWindow>().Any(Form => Form.IsHandleCreated));
+            Window = Application.OpenForms.OfType<MainWindow>().First();
+            // Listening is the last thing the start sets going.
+            WaitFor(() => Window.NetworkStatusLabel.Text == "Network: Listening for connections...");
+            StartTitle = Ui(() => Window.Text);
+            StartPose = Ui(() => new[] { Window.XLocation.Value, Window.YLocation.Value, Window.Rotation.Value });
+        }
+
+        /// <summary>
+        /// Runs F on the window's thread (after the window has finished starting) and returns its result.
+        /// </summary>
+        public T Ui<T>(Func<T> F)
+        {
+            return (T)Window.Invoke(F);
+        }
+
+        public void Ui(Action A)
+        {
+            Window.Invoke(A);
+        }
+
+        public static void WaitFor(Func<bool> Condition, int Milliseconds = 20000)
+        {
+            DateTime End = DateTime.Now.AddMilliseconds(Milliseconds);
+            while (!Condition())
+            {
+                Assert.True(DateTime.Now < End, "timed out");
+                Thread.Sleep(20);
+            }
+        }
+
+        public void Dispose()
+        {
+            Ui(() => Window.Close());
+            WindowThread.Join(20000);
+        }
+    }
+
+    [CollectionDefinition("Simulator")]
+    public class SimulatorCollection : ICollectionFixture<SimulatorFixture>
+    {
+    }
+
+    /// <summary>
+    /// A client speaking the Create's Open Interface to the simulator on 127.0.0.1:65000, as PyCreate does.
+    /// </summary>
+    public class OIClient : IDisposable
+    {
+        private TcpClient Client;
+        private readonly NetworkStream Stream;
+
+        public OIClient()
+        {
+            // The simulator listens again shortly after the previous client has gone.
+            SimulatorFixture.WaitFor(() =>
+            {
+                try
+                {
+                    Client = new TcpClient("127.0.0.1", 65000);
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            });
+            Stream = Client.GetStream();
+            Stream.ReadTimeout = 10000;
+        }
+
+        public void Send(params int[] Bytes)
+        {
+            Stream.Write(Bytes.Select(B => (byte)B).ToArray(), 0, Bytes.Length);
+        }
+
+        public byte[] Read(int Count)
+        {
+            byte[] Data = new byte[Count];
+            for (int Done = 0; Done < Count; )
+            {
+                int Got = Stream.Read(Data, Done, Count - Done);
+                Assert.True(Got > 0, "the simulator closed the connection");
+                Done += Got;
+            }
+            return Data;
+        }
+
+        /// <summary>
+        /// Reads a sensor packet of Size bytes: one unsigned byte, or two bytes signed, high byte first.
+        /// </summary>
+        public int Sensor(int Packet, int Size = 1)
+        {
+            Send(142, Packet);
+            byte[] Data = Read(Size);
+            return Size == 1 ? Data[0] : (short)(Data[0] << 8 | Data[1]);
+        }
+
+        public void Dispose()
+        {
+            Client.Close();
+        }
+    }
+}
