@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Net.Sockets;
 using System.Threading;
@@ -44,6 +45,59 @@ namespace Tests
         public void Ui(Action A)
         {
             Window.Invoke(A);
+        }
+
+        /// <summary>
+        /// One of the window's own controls, by its field name.
+        /// </summary>
+        public T Control<T>(string Name)
+        {
+            return (T)typeof(MainWindow).GetField(Name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Window);
+        }
+
+        /// <summary>
+        /// Clicks Start / Stop until the simulation is running (or stopped).
+        /// </summary>
+        public void SetRunning(bool Running)
+        {
+            Button StartStop = Control<Button>("StartStopButton");
+            Ui(() =>
+            {
+                if ((StartStop.Text == "Stop") != Running)
+                    StartStop.PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// With the simulation running, a new client that has sent START: the robot stands still at its start pose.
+        /// </summary>
+        public OIClient Connect()
+        {
+            SetRunning(true);
+            OIClient Client = new OIClient();
+            Client.Send(128);
+            return Client;
+        }
+
+        /// <summary>
+        /// The colour a control shows in its middle, e.g. an LED's.
+        /// </summary>
+        public Color ShownColor(Control Shown)
+        {
+            return Ui(() =>
+            {
+                using (Bitmap Picture = new Bitmap(Shown.Width, Shown.Height))
+                {
+                    Shown.DrawToBitmap(Picture, new Rectangle(0, 0, Shown.Width, Shown.Height));
+                    return Picture.GetPixel(Shown.Width / 2, Shown.Height / 2);
+                }
+            });
+        }
+
+        public string LastEvent()
+        {
+            ListBox Events = Control<ListBox>("EventList");
+            return Ui(() => Events.Items[Events.Items.Count - 1].ToString());
         }
 
         public static void WaitFor(Func<bool> Condition, int Milliseconds = 20000)

@@ -24,6 +24,10 @@ namespace Tests
             {
                 SimulatorFixture.WaitFor(() => Simulator.Ui(() => Simulator.Window.NetworkStatusLabel.Text) == "Network: Connection established.");
             }
+            Simulator.SetRunning(true);
+            Assert.Equal("Simulation: Running", Simulator.Ui(() => Simulator.Window.SimulationStatusLabel.Text));
+            Simulator.SetRunning(false);
+            Assert.Equal("Simulation: Stopped", Simulator.Ui(() => Simulator.Window.SimulationStatusLabel.Text));
         }
     }
 

@@ -364,7 +364,7 @@ namespace Roomba_Simulator
                 LeftWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (Robot.DIST_BETWEEN_WHEELS / 2));
                 RightWheelSpeed = (2 * RobotVelocity) - LeftWheelSpeed;
             }
-            SimulatorNamespace.Environment.Robot.SetSpeed(RightWheelSpeed, LeftWheelSpeed);
+            SimulatorNamespace.Environment.Robot.SetSpeed(LeftWheelSpeed, RightWheelSpeed);
         }
         static private void ExecuteWaitTime(byte[] Parameters)
         {
