@@ -23,7 +23,13 @@ namespace Tests
 
         public SimulatorFixture()
         {
-            WindowThread = new Thread(() => typeof(MainWindow).Assembly.EntryPoint.Invoke(null, null));
+            // As Program.Main does, but without ending the process when the window closes.
+            WindowThread = new Thread(() =>
+            {
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+                Application.Run(new MainWindow());
+            });
             WindowThread.SetApartmentState(ApartmentState.STA);
             WindowThread.Start();
             WaitFor(() => Application.OpenForms.OfType<MainWindow>().Any(Form => Form.IsHandleCreated));
@@ -114,6 +120,8 @@ namespace Tests
         {
             Ui(() => Window.Close());
             WindowThread.Join(20000);
+            // The listener still waits for a client: one that comes and goes lets its thread end before the process does.
+            new OIClient().Dispose();
         }
     }
 

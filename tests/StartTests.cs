@@ -31,24 +31,37 @@ namespace Tests
         }
     }
 
+    /// <summary>
+    /// Drawn on the simulator window's thread: Mono's Windows Forms wants the one thread for all its windows.
+    /// </summary>
+    [Collection("Simulator")]
     public class CylinderTests
     {
+        private readonly SimulatorFixture Simulator;
+
+        public CylinderTests(SimulatorFixture Simulator)
+        {
+            this.Simulator = Simulator;
+        }
+
         [Fact]
         public void PaintsAFilledEllipseInItsColour()
         {
-            using (Form Host = new Form())
+            // The middle is filled, a corner outside the ellipse is not painted.
+            int[] Pixels = Simulator.Ui(() =>
             {
-                Cylinder Shape = new Cylinder();
-                Shape.SetBounds(0, 0, 40, 20);
-                Host.Controls.Add(Shape);
-                Shape.SetCylinderColor(Color.Blue);
+                using (Form Host = new Form())
                 using (Bitmap Picture = new Bitmap(40, 20))
                 {
+                    Cylinder Shape = new Cylinder();
+                    Shape.SetBounds(0, 0, 40, 20);
+                    Host.Controls.Add(Shape);
+                    Shape.SetCylinderColor(Color.Blue);
                     Shape.DrawToBitmap(Picture, new Rectangle(0, 0, 40, 20));
-                    Assert.Equal(Color.Blue.ToArgb(), Picture.GetPixel(20, 10).ToArgb());
-                    Assert.NotEqual(Color.Blue.ToArgb(), Picture.GetPixel(1, 1).ToArgb());
+                    return new[] { Picture.GetPixel(20, 10).ToArgb(), Picture.GetPixel(1, 1).ToArgb() };
                 }
-            }
+            });
+            Assert.Equal(new[] { Color.Blue.ToArgb(), 0 }, Pixels);
         }
     }
 }

@@ -14,6 +14,9 @@ namespace Roomba_Simulator
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainWindow());
+            // Ends the process here: Mono aborts the background threads of a process whose Main returns, and the
+            // network listener, still waiting for PyCreate, would report that abort as a connection error.
+            System.Environment.Exit(0);
         }
     }
 }
