@@ -44,11 +44,13 @@ namespace Roomba_Simulator
 
         public bool Intersects(Vector2 RobotPos)
         {
+            // The robot's radius and a little more: a robot that the collision code has put right against the box must pass, however it rounds.
+            const float Reach = 0.5f + Environment.EPSILON;
             float circleCenterDistX = (float)Math.Abs(RobotPos.X - BoxRectangle.X - BoxRectangle.Width / 2d);
             float circleCenterDistY = (float)Math.Abs(RobotPos.Y - BoxRectangle.Y - BoxRectangle.Height / 2d);
 
-            if (circleCenterDistX > (BoxRectangle.Width / 2 + 0.5f)) { return false; }
-            if (circleCenterDistY > (BoxRectangle.Height / 2 + 0.5f)) { return false; }
+            if (circleCenterDistX > (BoxRectangle.Width / 2 + Reach)) { return false; }
+            if (circleCenterDistY > (BoxRectangle.Height / 2 + Reach)) { return false; }
 
             if (circleCenterDistX <= (BoxRectangle.Width / 2)) { return true; }
             if (circleCenterDistY <= (BoxRectangle.Height / 2)) { return true; }
@@ -56,7 +58,7 @@ namespace Roomba_Simulator
             float cornerDistance_sq = (circleCenterDistX - BoxRectangle.Width / 2) * (circleCenterDistX - BoxRectangle.Width / 2) +
                                  (circleCenterDistY - BoxRectangle.Height / 2) * (circleCenterDistY - BoxRectangle.Height / 2);
 
-            return (cornerDistance_sq <= 0.25f);
+            return (cornerDistance_sq <= Reach * Reach);
         }
     }
 }

@@ -105,6 +105,7 @@ namespace Roomba_Simulator
         static public void ClearPendingCommands()
         {
             InstructionQueue.Clear();
+            CurrentWaitCondition = null;
         }
         static private void Worker_DoWork(Object sender, DoWorkEventArgs e)
         {

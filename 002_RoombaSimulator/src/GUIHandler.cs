@@ -109,7 +109,20 @@ namespace Roomba_Simulator
 
         public static void SetNetworkStatus(string Status)
         {
-            GUIWindow.NetworkStatusLabel.Text = "Network: " + Status;
+            // The network threads report here too: the label is only changed on the window's thread.
+            if (GUIWindow.InvokeRequired)
+            {
+                try
+                {
+                    GUIWindow.BeginInvoke(new Action<string>(SetNetworkStatus), Status);
+                }
+                catch
+                {
+                    // trap exception indicating exit of application
+                }
+            }
+            else
+                GUIWindow.NetworkStatusLabel.Text = "Network: " + Status;
         }
         #endregion
     }

@@ -207,6 +207,8 @@ namespace Roomba_Simulator
         #region 3D view
         private void ViewPanel_MouseDown(object sender, MouseEventArgs e)
         {
+            // The wheel goes to the focused control: clicking into the view gives it the wheel.
+            ViewPanel.Focus();
             LastMousePosition = e.Location;
         }
 

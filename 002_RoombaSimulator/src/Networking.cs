@@ -49,7 +49,7 @@ namespace Roomba_Simulator
                 serverSocket.Stop();
                 if (!connectionSocket.Connected) throw new Exception("Could not connect to client");
                 GUIHandler.SetNetworkStatus("Connection established.");
-                NetworkStream = new NetworkStream(connectionSocket);
+                NetworkStream = new NetworkStream(connectionSocket, true); //owns the socket, so closing the stream disconnects the client
                 CallBackRead = OnReadComplete;
                 CallBackWrite = OnWriteComplete;
                 e.Result = true;
@@ -138,8 +138,15 @@ namespace Roomba_Simulator
 
         private static void OnWriteComplete(IAsyncResult ar)
         {
-            if (NetworkStream != null)
-                NetworkStream.EndWrite(ar);
+            try
+            {
+                if (NetworkStream != null)
+                    NetworkStream.EndWrite(ar);
+            }
+            catch (Exception)
+            {
+                //the connection was closed while the answer was on its way
+            }
         }
 
 
