@@ -44,7 +44,7 @@ namespace Roomba_Simulator
 
         public bool Intersects(Vector2 RobotPos)
         {
-            // The robot's radius and a little more: a robot that the collision code has put right against the box must pass, however it rounds.
+            // The robot's radius and a little more, so that a robot put right against the box still touches it.
             const float Reach = 0.5f + Environment.EPSILON;
             float circleCenterDistX = (float)Math.Abs(RobotPos.X - BoxRectangle.X - BoxRectangle.Width / 2d);
             float circleCenterDistY = (float)Math.Abs(RobotPos.Y - BoxRectangle.Y - BoxRectangle.Height / 2d);
