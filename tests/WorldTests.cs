@@ -54,9 +54,9 @@ namespace Tests
         [Fact]
         public void DrivenIntoAWallARectangleOrACircleTheRobotStopsAndBumps()
         {
-            // Walls at x, y = ±5 (the room's plane), a rectangle over x 1..2, y 0..4, a circle at (-2.5, -2.4).
+            // Walls at x, y = ±5 (the room's plane), a rectangle over x 1..2, y 0..4, a circle of radius 1 at (-3, -2).
             Open(Ens("width='10' height='10' name='Obstacles'", "<walls left='yes' top='yes' right='yes' bottom='yes'/><rectangle x='6' y='1' " +
-                "width='1' height='4' rotation='0' color='FF0000FF'/><circle x='2.5' y='7.4' radius='0.5' color='FF00FF00'/>" + Middle, new Bitmap(10, 10)));
+                "width='1' height='4' rotation='0' color='FF0000FF'/><circle x='2' y='7' radius='1' color='FF00FF00'/>" + Middle, new Bitmap(10, 10)));
             try
             {
                 using (OIClient Client = Simulator.Connect())
@@ -69,9 +69,9 @@ namespace Tests
                     // At 45° into the rectangle's left side: the right bumper, sliding along the side, not into it.
                     Bump(Client, 5.3m, 4.5m, 45, 1);
                     Assert.InRange(Robot()[0], 0.49, 0.51);
-                    // Passing the circle 0.6 ft to its left: the left bumper, not into the circle.
-                    Bump(Client, 1, 8, 0, 2);
-                    Assert.InRange(Math.Sqrt(Math.Pow(Robot()[0] + 2.5, 2) + Math.Pow(Robot()[1] + 2.4, 2)), 0.99, 1.04);
+                    // Passing the circle's centre 0.75 ft to its left: the left bumper, sliding round the circle (for some seconds), not into it.
+                    Bump(Client, 0.6m, 7.75m, 0, 2);
+                    Assert.InRange(Math.Sqrt(Math.Pow(Robot()[0] + 3, 2) + Math.Pow(Robot()[1] + 2, 2)), 1.48, 1.54);
                     Client.Send(128);
                 }
             }
