@@ -68,7 +68,7 @@ namespace Roomba_Simulator
         }
         public static void StartRead()
         {
-            NetworkStream.BeginRead(Buffer, 0, Buffer.Length, CallBackRead, null);
+            NetworkStream.BeginRead(Buffer, 0, Buffer.Length, CallBackRead, NetworkStream);
         }
         public static void Write(byte[] buffer)
         {
@@ -106,6 +106,7 @@ namespace Roomba_Simulator
         private static void OnReadComplete(IAsyncResult ar)
         {
             int bytesread = 0;
+            if (ar.AsyncState != NetworkStream) return; //a read of a connection closed meanwhile (Reset) must not close the next one
             try
             {
                 bytesread = NetworkStream.EndRead(ar);
@@ -121,7 +122,7 @@ namespace Roomba_Simulator
                 if (NewData != null)
                     NewData(); //trigger new data if someone is listening
 
-                NetworkStream.BeginRead(Buffer, 0, Buffer.Length, CallBackRead, null);
+                NetworkStream.BeginRead(Buffer, 0, Buffer.Length, CallBackRead, NetworkStream);
             }
             else
             {
