@@ -69,8 +69,8 @@ namespace Tests
                     // At 45° into the rectangle's left side: the right bumper, sliding along the side, not into it.
                     Bump(Client, 5.3m, 4.5m, 45, 1);
                     Assert.InRange(Robot()[0], 0.49, 0.51);
-                    // Passing the circle's centre 0.75 ft to its left: the left bumper, sliding round the circle (for some seconds), not into it.
-                    Bump(Client, 0.6m, 7.75m, 0, 2);
+                    // Passing the circle's centre 0.75 ft to its left at 50 mm/s: the left bumper, sliding round the circle (for some 12 s), not into it.
+                    Bump(Client, 0.6m, 7.75m, 0, 2, 50);
                     Assert.InRange(Math.Sqrt(Math.Pow(Robot()[0] + 3, 2) + Math.Pow(Robot()[1] + 2, 2)), 1.48, 1.54);
                     Client.Send(128);
                 }
@@ -345,11 +345,11 @@ namespace Tests
             return Ui(() => new double[] { Environment.Robot.Position.X, Environment.Robot.Position.Y, Environment.Robot.Rotation });
         }
 
-        // From this start pose (START) drives on at 200 mm/s into something: packet 7 and the lights show these bumpers, for 0.3 s.
-        private void Bump(OIClient Client, decimal X, decimal Y, decimal Rotation, int Bumpers)
+        // From this start pose (START) drives on at Speed mm/s into something: packet 7 and the lights show these bumpers, for 0.3 s.
+        private void Bump(OIClient Client, decimal X, decimal Y, decimal Rotation, int Bumpers, int Speed = 200)
         {
             SetPose(X, Y, Rotation);
-            Client.Send(128, 137, 0, 200, 128, 0);
+            Client.Send(128, 137, 0, Speed, 128, 0);
             WaitFor(() => Client.Sensor(7) != 0);
             WaitFor(() => Lit() == (Bumpers >> 1) + "" + (Bumpers & 1));
             for (int Reading = 0; Reading < 15; Reading++, Thread.Sleep(20))
