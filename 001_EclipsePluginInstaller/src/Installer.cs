@@ -20,7 +20,8 @@ namespace EclipsePluginInstaller
 			}
 			if (args [0] == "Install")
 			{
-                InstallPyCreate();
+                if (InstallPyCreate() == ERROR)
+                    return ERROR;
 			}
 			else if (args [0] == "Remove")
 			{
@@ -45,7 +46,7 @@ namespace EclipsePluginInstaller
 		}
 		#region iRobot Create simulator install help
 
-        private static void InstallPyCreate()
+        private static int InstallPyCreate()
         {
             string createPath = "";
             FolderBrowserDialog pyFolderDlg = new FolderBrowserDialog();
@@ -54,7 +55,7 @@ namespace EclipsePluginInstaller
             while (true)
             {
                 if (pyFolderDlg.ShowDialog() != DialogResult.OK)
-                    return;
+                    return NO_ERROR;
                 if (File.Exists (Path.Combine(pyFolderDlg.SelectedPath, "python.exe")))
                 {
                     createPath = pyFolderDlg.SelectedPath;
@@ -66,14 +67,16 @@ namespace EclipsePluginInstaller
 
             if (createPath != "")
             {
+                // the folder is remembered only once create.py is in it
+                if (!SaveByteArray(CreateInstaller.Properties.Resources.create, Path.Combine(createPath, "Lib", "site-packages", "create.py")))
+                    return ERROR;
                 SaveCreateInstallPathRegistryValue(createPath);
-                createPath = Path.Combine(createPath, "Lib", "site-packages", "create.py");
-                SaveByteArray(CreateInstaller.Properties.Resources.create, createPath);
             }
             else
             {
                 MessageBox.Show("Python is not installed.\nThe file create.py cannot be copied to the Python directory.");
             }
+            return NO_ERROR;
         }
 
         private static int RemovePyCreate()
@@ -90,6 +93,11 @@ namespace EclipsePluginInstaller
                         File.Delete(Path.Combine(createPath, "Lib", "site-packages", "create.pyc"));
                         break;
                     }
+                    catch (DirectoryNotFoundException)
+                    {
+                        // the Python folder is gone, and create.py with it
+                        break;
+                    }
                     catch (IOException)
                     {
                         if (MessageBox.Show("The file create.py is in use.  Close any programs that may be using that file and retry.", "File in use", MessageBoxButtons.RetryCancel, MessageBoxIcon.Exclamation) == DialogResult.Retry)
@@ -102,11 +110,11 @@ namespace EclipsePluginInstaller
             return NO_ERROR;
         }
 
-        private static void SaveByteArray(byte[] ArrayToSave, string SavePath)
+        private static bool SaveByteArray(byte[] ArrayToSave, string SavePath)
         {
+            FileStream fs = null;
             try
             {
-                FileStream fs;
                 // if the file is being re-saved then the old file is being deleted first  
                 fs = new System.IO.FileStream(SavePath, FileMode.Create, FileAccess.Write);
                 const int Size = 128;
@@ -126,10 +134,17 @@ namespace EclipsePluginInstaller
                 }
 
                 fs.Close();
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Error");
+                return false;
+            }
+            finally
+            {
+                if (fs != null)
+                    fs.Close();
             }
         }
         private static void SaveCreateInstallPathRegistryValue (string Path)
