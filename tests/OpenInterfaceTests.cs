@@ -100,6 +100,9 @@ namespace Tests
             {
                 Create.Send(142, 22);
                 Assert.Equal(new byte[2], Create.Read(2));
+                // A group of packets (1: packets 7 to 16) answers as many zeroes; the commands after it are still answered.
+                Create.Send(142, 1);
+                Assert.Equal(new byte[10], Create.Read(10));
                 Assert.Equal(0, Create.Sensor(8));
                 SimulatorFixture.WaitFor(() => Simulator.LastEvent() == "SENSORS WALL");
                 ListBoxContains("WALL sensor is not implemented.");
@@ -193,8 +196,9 @@ namespace Tests
                 Assert.Equal(0, Simulator.Ui(() => Simulated.Robot.RightWheelSpeed));
                 Create.Send(132);
                 Assert.Equal(3, Create.Sensor(35));
-                Create.Send(134);
+                Create.Send(133, 134);
                 SimulatorFixture.WaitFor(() => Simulator.LastEvent() == " - Command Not Implemented - SPOT");
+                ListBoxContains(" - Command Not Implemented - POWER");
             }
         }
 

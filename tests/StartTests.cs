@@ -32,14 +32,14 @@ namespace Tests
     }
 
     /// <summary>
-    /// Drawn on the simulator window's thread: Mono's Windows Forms wants the one thread for all its windows.
+    /// The round panels (Cylinder, LED), drawn on the simulator window's thread: Mono's Windows Forms wants the one thread for all its windows.
     /// </summary>
     [Collection("Simulator")]
-    public class CylinderTests
+    public class RoundPanelTests
     {
         private readonly SimulatorFixture Simulator;
 
-        public CylinderTests(SimulatorFixture Simulator)
+        public RoundPanelTests(SimulatorFixture Simulator)
         {
             this.Simulator = Simulator;
         }
@@ -62,6 +62,26 @@ namespace Tests
                 }
             });
             Assert.Equal(new[] { Color.Blue.ToArgb(), 0 }, Pixels);
+        }
+
+        [Fact]
+        public void LedRepaintsItsWholeEllipseWhenPartOfItIsInvalidated()
+        {
+            // Only the upper left quarter to repaint: the middle, inside the LED's ellipse, is painted all the same.
+            int Middle = Simulator.Ui(() =>
+            {
+                using (LED Light = new LED())
+                using (Bitmap Picture = new Bitmap(40, 20))
+                using (System.Drawing.Graphics Painter = System.Drawing.Graphics.FromImage(Picture))
+                {
+                    Light.SetBounds(0, 0, 40, 20);
+                    Light.SetLEDColor(Color.Lime);
+                    typeof(LED).GetMethod("OnPaint", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(Light, new object[] { new PaintEventArgs(Painter, new Rectangle(0, 0, 20, 10)) });
+                    return Picture.GetPixel(20, 10).ToArgb();
+                }
+            });
+            Assert.Equal(Color.Lime.ToArgb(), Middle);
         }
     }
 }

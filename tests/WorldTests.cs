@@ -83,6 +83,27 @@ namespace Tests
         }
 
         [Fact]
+        public void AnObstacleTouchedRightAheadPressesBothBumpers()
+        {
+            // In line with the lower side of the rectangle over x 1..2, y 0..4, touching it: the first ray that hits is the nearest.
+            Open(Ens("width='10' height='10' name='Ahead'", "<rectangle x='6' y='1' width='1' height='4' rotation='0' color='FF0000FF'/>" +
+                "<robot x='5.5' y='5' rotation='0'/>", new Bitmap(10, 10)));
+            try
+            {
+                using (OIClient Client = Simulator.Connect())
+                {
+                    WaitFor(() => Client.Sensor(7) != 0);
+                    Assert.Equal(3, Client.Sensor(7));
+                }
+            }
+            finally
+            {
+                Simulator.SetRunning(false);
+                Open(DefaultEns);
+            }
+        }
+
+        [Fact]
         public void CliffSensorsReadTheAverageFloorColourUnderEach()
         {
             // 200 pixels a foot: the upper half pixel-wide stripes of grey 100 and black (on average 50), the lower half grey 200.

@@ -104,7 +104,8 @@ namespace Roomba_Simulator
         }
         static public void ClearPendingCommands()
         {
-            InstructionQueue.Clear();
+            lock (InstructionQueue)
+                InstructionQueue.Clear();
             CurrentWaitCondition = null;
         }
         static private void Worker_DoWork(Object sender, DoWorkEventArgs e)
@@ -114,9 +115,10 @@ namespace Roomba_Simulator
                 while (InstructionQueue.Count > 0)
                 {
                     /* Pause execution if the robot is waiting for something. */ 
-                    if (CurrentWaitCondition != null)
+                    WaitCondition Wait = CurrentWaitCondition; //ClearPendingCommands may drop it meanwhile
+                    if (Wait != null)
                     {
-                        if (CurrentWaitCondition.KeepWaiting()) //Just incase the wait has finished.
+                        if (Wait.KeepWaiting()) //Just incase the wait has finished.
                         {
                             Thread.Sleep(1);
                             continue;
@@ -124,7 +126,14 @@ namespace Roomba_Simulator
                         else
                             CurrentWaitCondition = null;
                     }
-                    InterpretCommand(InstructionQueue.Dequeue());
+                    Command Next;
+                    lock (InstructionQueue)
+                    {
+                        if (InstructionQueue.Count == 0) //cleared meanwhile
+                            continue;
+                        Next = InstructionQueue.Dequeue();
+                    }
+                    InterpretCommand(Next);
                 }
                 Thread.Sleep(1);
             }
@@ -135,7 +144,9 @@ namespace Roomba_Simulator
         {
             /* Here we will calculate if a full serial packet has been received. */
             OpCode Opcode = (OpCode)Networking.ReceivedBytes.Peek();
-            int Length = OpcodeParams[Opcode];
+            byte Params;
+            OpcodeParams.TryGetValue(Opcode, out Params); //an opcode that is not listed is taken alone
+            int Length = Params;
             /* Some opcodes are of variable length, so we must figure it out. */
             if (VariableLength.Contains(Opcode))
             {
@@ -173,7 +184,8 @@ namespace Roomba_Simulator
                 Byte[] Parameters = new Byte[Length];
                 for (int i = 0; i < Length; i++)
                     Parameters[i] = Networking.ReceivedBytes.Dequeue();
-                InstructionQueue.Enqueue(new Command(Opcode, Parameters));
+                lock (InstructionQueue)
+                    InstructionQueue.Enqueue(new Command(Opcode, Parameters));
                 if (Networking.ReceivedBytes.Count > 0)
                     Network_NewData(); //Recurse and process additional data.
             }
@@ -354,7 +366,7 @@ namespace Roomba_Simulator
                 LeftWheelSpeed = RobotVelocity; //Spin CW
                 RightWheelSpeed = -RobotVelocity;
             }
-            else if (RobotRadius > 1) //rotate to the left
+            else if (RobotRadius > 0) //rotate to the left
             {
                 RightWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (Robot.DIST_BETWEEN_WHEELS / 2));
                 LeftWheelSpeed = (2 * RobotVelocity) - RightWheelSpeed;
@@ -601,6 +613,7 @@ namespace Roomba_Simulator
             OpcodeParams.Add(OpCode.CONTROL, 0);
             OpcodeParams.Add(OpCode.SAFE, 0);
             OpcodeParams.Add(OpCode.FULL, 0);
+            OpcodeParams.Add(OpCode.POWER, 0);
             OpcodeParams.Add(OpCode.SPOT, 0);
             OpcodeParams.Add(OpCode.COVER, 0);
             OpcodeParams.Add(OpCode.DEMO, 1);
@@ -627,6 +640,10 @@ namespace Roomba_Simulator
             OpcodeParams.Add(OpCode.WAIT_EVENT, 1);
 
             SensorDataBytes = new Dictionary<Sensors, byte>(36);
+            /* The groups 0 to 6: packets 7-26, 7-16, 17-20, 21-26, 27-34, 35-42 and 7-42. */
+            byte[] GroupBytes = { 26, 10, 6, 10, 14, 12, 52 };
+            for (int i = 0; i < GroupBytes.Length; i++)
+                SensorDataBytes.Add((Sensors)i, GroupBytes[i]);
             SensorDataBytes.Add(Sensors.BUMPS_AND_WHEEL_DROPS, 1);
             SensorDataBytes.Add(Sensors.WALL, 1);
             SensorDataBytes.Add(Sensors.CLIFF_LEFT, 1);

@@ -50,6 +50,8 @@ namespace Roomba_Simulator
             {
                 components.Dispose();
             }
+            if (disposing)
+                b.Dispose();
             base.Dispose(disposing);
         }
 

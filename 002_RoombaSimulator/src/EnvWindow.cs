@@ -42,6 +42,11 @@ namespace Roomba_Simulator
         private double environmentWidth = 10;
 
         /// <summary>
+        /// The height of the environment in feet.
+        /// </summary>
+        private double environmentHeight = 10;
+
+        /// <summary>
         /// The obstacles on the canvas; every one of them is a Rectangle
         /// (a circle is a Rectangle with rounded corners).
         /// </summary>
@@ -95,13 +100,14 @@ namespace Roomba_Simulator
 
         /// <summary>
         /// Sets the size of the environment. Only the width sets the scale
-        /// (the canvas is square, and the saver writes the width as the height).
+        /// (the canvas is square); the height is kept for the saver.
         /// </summary>
         /// <param name="Width">The width in feet.</param>
         /// <param name="Height">The height in feet.</param>
         public void setEnvironmentDimensions(double Width, double Height)
         {
             environmentWidth = Width;
+            environmentHeight = Height;
         }
 
         /// <summary>
@@ -111,6 +117,15 @@ namespace Roomba_Simulator
         public double getEnvironmentWidth()
         {
             return environmentWidth;
+        }
+
+        /// <summary>
+        /// Gets the height of the environment.
+        /// </summary>
+        /// <returns>The height in feet.</returns>
+        public double getEnvironmentHeight()
+        {
+            return environmentHeight;
         }
 
         /// <summary>

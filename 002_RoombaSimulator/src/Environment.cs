@@ -30,6 +30,7 @@ namespace Roomba_Simulator
         public static void InitializeEnvironment(string FloorImagePath, float Width, float Height)
         {
             Obstacles = new List<CollideableObject>(25);
+            CollisionAngles = new List<Vector2>();
             Robot = new Robot();
             Graphics.SceneObjects.Clear();
             EnvironmentFloor = new Floor(FloorImagePath, Width, Height);
@@ -129,7 +130,7 @@ namespace Roomba_Simulator
                                     ray[index].Color = Color.FromArgb(255, 0, 0).ToArgb();
                                     ray[index + 1].Color = Color.FromArgb(255, 0, 0).ToArgb();
                                 }
-                                if (IInfo.Dist < MinT)
+                                if (IInfo.Dist <= MinT) //the first hit set MinT, and may be the closest
                                 {
                                     MinT = IInfo.Dist;
                                     tmp = t;

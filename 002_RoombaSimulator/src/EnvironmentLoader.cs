@@ -46,7 +46,8 @@ namespace Roomba_Simulator
                 Environment.Obstacles.Clear();
             }
             Graphics.SceneObjects.Clear();
-            //Read the xml file
+            //Read the xml file, closing it also when an attribute can't be parsed
+            using ( EnvironmentReader )
             while ( EnvironmentReader.Read() )
             {
                 //If its an element (not EOF, text, comments, etc)
@@ -193,6 +194,7 @@ namespace Roomba_Simulator
             var s = new ZipInputStream( File.OpenRead( zipPathAndFile ) );
 
             ZipEntry theEntry;
+            using ( s ) //closes the zip also when reading it fails
             while ( ( theEntry = s.GetNextEntry() ) != null )
             {
                 string fileName = Path.GetFileName( theEntry.Name );
@@ -222,6 +224,7 @@ namespace Roomba_Simulator
 
                     int size = 2048;
                     var data = new byte[2048];
+                    using ( streamWriter )
                     while ( true )
                     {
                         size = s.Read( data, 0, data.Length );
@@ -308,7 +311,8 @@ namespace Roomba_Simulator
             {
                 MainWindow.envWin.envWindow1.obstacles.Clear();
             }
-            //Main xml reading loop
+            //Main xml reading loop, closing the file also when an attribute can't be parsed
+            using ( EnvironmentReader )
             while ( EnvironmentReader.Read() )
             {
                 //If its an element
@@ -418,7 +422,7 @@ namespace Roomba_Simulator
             double width = MainWindow.envWin.envWindow1.getEnvironmentWidth();
             //write the width and heigth of the environment
             environmentWriter.WriteAttributeString( "width", width.ToString() );
-            environmentWriter.WriteAttributeString( "height", width.ToString() );
+            environmentWriter.WriteAttributeString( "height", MainWindow.envWin.envWindow1.getEnvironmentHeight().ToString() );
             //and the name and image of the environment
             string environmentName = ZipPath.Substring( ZipPath.LastIndexOf( "\\" ) + 1 );
             environmentName = environmentName.Substring( 0, environmentName.LastIndexOf( "." ) );

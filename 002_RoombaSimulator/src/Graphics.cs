@@ -145,7 +145,7 @@ namespace Roomba_Simulator
             GraphicsDevice.TextureState[0].ColorArgument2 = MDX3D.TextureArgument.Diffuse;
             GraphicsDevice.TextureState[0].AlphaArgument1 = MDX3D.TextureArgument.TextureColor;
             GraphicsDevice.TextureState[0].AlphaOperation = MDX3D.TextureOperation.Add;
-            GraphicsDevice.TextureState[0].AlphaArgument1 = MDX3D.TextureArgument.Diffuse;
+            GraphicsDevice.TextureState[0].AlphaArgument2 = MDX3D.TextureArgument.Diffuse;
 
             GraphicsDevice.SetTexture(0, null);
 
@@ -233,7 +233,7 @@ namespace Roomba_Simulator
                 for (int i = 0; i < Obj.DXMaterials.Length; i++)
                 {
                     GraphicsDevice.Material = Obj.DXMaterials[i];
-                    if (Obj.DXTextures[0] != null)
+                    if (Obj.DXTextures[i] != null)
                         GraphicsDevice.SetTexture(0, Obj.DXTextures[i]);
                     else GraphicsDevice.SetTexture(0, null);
                     Obj.DXMesh.DrawSubset(i);

@@ -14,6 +14,8 @@ namespace Roomba_Simulator
             {
                 components.Dispose();
             }
+            if (disposing)
+                b.Dispose();
             base.Dispose(disposing);
         }
 
@@ -32,7 +34,7 @@ namespace Roomba_Simulator
         {
             e.Graphics.Clear(this.BackColor);
             base.OnPaint(e);
-            e.Graphics.FillEllipse(b, e.ClipRectangle);
+            e.Graphics.FillEllipse(b, this.ClientRectangle);
         }
 
         public void SetLEDColor(Color c)

@@ -39,14 +39,8 @@ namespace Roomba_Simulator
                         string OpenPath = Assembly.GetExecutingAssembly().Location;
                         int LastBackSlashIndex = OpenPath.LastIndexOf('\\');
                         OpenPath = OpenPath.Substring(0, OpenPath.LastIndexOf('\\')) + "\\Resources\\Models\\Textures\\"; //Remove filename, open textures folder.
-                        try
-                        {
-                            DXTextures[i] = TextureLoader.FromFile(GraphicsDevice, OpenPath + meshMaterialsX[i].TextureFilename, 0, 0, 0, 0,
-                                                                    Format.A8R8G8B8, Pool.Default, Filter.Linear, Filter.Linear, 0);
-                        }
-                        catch
-                        {
-                        }
+                        DXTextures[i] = TextureLoader.FromFile(GraphicsDevice, OpenPath + meshMaterialsX[i].TextureFilename, 0, 0, 0, 0,
+                                                                Format.A8R8G8B8, Pool.Default, Filter.Linear, Filter.Linear, 0);
                     }
                     catch (DirectXException ex)
                     {

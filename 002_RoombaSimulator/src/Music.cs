@@ -57,24 +57,29 @@ namespace Roomba_Simulator
 
         public static void Close()
         {
-            if (Mididevice != null)
-            {
-                Mididevice.Dispose();
-                Mididevice = null;
-            }
             if (SongPlayer.IsBusy)
             {
                 SongPlayer.CancelAsync();
+            }
+            lock (SongPlayer) //not while a note is being sent
+            {
+                if (Mididevice != null)
+                {
+                    Mididevice.Dispose();
+                    Mididevice = null;
+                }
             }
         }
 
         private static void PlayNote(SongNote Note)
         {
-            if (Note.NoteNumber>30)
-                Mididevice.Send(new ChannelMessage(ChannelCommand.NoteOn, 0, Note.NoteNumber, 127));
+            lock (SongPlayer)
+                if (Note.NoteNumber>30 && Mididevice != null)
+                    Mididevice.Send(new ChannelMessage(ChannelCommand.NoteOn, 0, Note.NoteNumber, 127));
             System.Threading.Thread.Sleep(Note.NoteDuration);
-            if (Note.NoteNumber > 30)
-                Mididevice.Send(new ChannelMessage(ChannelCommand.NoteOff, 0, Note.NoteNumber, 0));
+            lock (SongPlayer)
+                if (Note.NoteNumber > 30 && Mididevice != null) //closed meanwhile
+                    Mididevice.Send(new ChannelMessage(ChannelCommand.NoteOff, 0, Note.NoteNumber, 0));
         }
 
         public static void SetSong(int SongIndex, byte[] Notes)

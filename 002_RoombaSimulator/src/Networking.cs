@@ -38,12 +38,13 @@ namespace Roomba_Simulator
         /// </summary>
         private static void Listen(object sender, DoWorkEventArgs e)
         {
+            TcpListener serverSocket = null;
             try
             {
                 GUIHandler.SetNetworkStatus("Listening for connections...");
                 //remove any queued up commands...
                 ReceivedBytes.Clear();
-                TcpListener serverSocket = new TcpListener(LocalAddress, Port);
+                serverSocket = new TcpListener(LocalAddress, Port);
                 serverSocket.Start();
                 Socket connectionSocket = serverSocket.AcceptSocket();
                 serverSocket.Stop();
@@ -56,6 +57,8 @@ namespace Roomba_Simulator
             }
             catch (Exception exc)
             {
+                if (serverSocket != null)
+                    serverSocket.Stop(); //frees the port for the next try
                 MessageBox.Show("Error connecting to PyCreate.\nDid you specify an invalid IP or port #?\n\nError message:\n" + exc.Message, "Network Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 e.Result = false;
             }
@@ -64,7 +67,7 @@ namespace Roomba_Simulator
         private static void ListeningComplete(object sender, RunWorkerCompletedEventArgs e)
         {
             if ((bool)e.Result == true) StartRead();
-            else ListenerWorker.RunWorkerAsync();
+            else if (!GUIHandler.Closing) ListenerWorker.RunWorkerAsync();
         }
         public static void StartRead()
         {

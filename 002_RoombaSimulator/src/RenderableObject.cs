@@ -55,14 +55,14 @@ namespace Roomba_Simulator
 
             IntersectInformation BestDist, TestDist;
             int Best = 0;
-            DXMesh.IntersectSubset(0, StartPos, Direction, out BestDist);
+            bool BestHit = DXMesh.IntersectSubset(0, StartPos, Direction, out BestDist);
             for (int x = 1; x < DXMaterials.Length; x++)
             {
-                DXMesh.IntersectSubset(x, StartPos, Direction, out TestDist);
-                if (TestDist.Dist < BestDist.Dist)
+                if (DXMesh.IntersectSubset(x, StartPos, Direction, out TestDist) && (!BestHit || TestDist.Dist < BestDist.Dist))
                 {
                     BestDist = TestDist;
                     Best = x;
+                    BestHit = true;
                 }
             }
 

@@ -76,7 +76,7 @@ namespace Roomba_Simulator
             while (AppIsIdle() && SimulationRunning)
             {
                 FastTimer.Stop();
-                double ElapsedSeconds = ((double)FastTimer.ElapsedMilliseconds / 1000.0) * SpeedMultiplier;
+                double ElapsedSeconds = FastTimer.Elapsed.TotalSeconds * SpeedMultiplier;
                 FastTimer.Reset(); FastTimer.Start();
                 UpdateScene(ElapsedSeconds);
                 Graphics.Heartbeat();

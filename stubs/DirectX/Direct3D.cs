@@ -333,6 +333,7 @@ namespace Microsoft.DirectX.Direct3D
         public TextureArgument ColorArgument2 { get; set; }
         public TextureOperation ColorOperation { get; set; }
         public TextureArgument AlphaArgument1 { get; set; }
+        public TextureArgument AlphaArgument2 { get; set; }
         public TextureOperation AlphaOperation { get; set; }
     }
 
