@@ -37,9 +37,9 @@ namespace EclipsePluginInstaller
 		}
 		static int Remove ()
 		{
-            if (RemovePyCreate() == -1)
+            if (RemovePyCreate() == ERROR)
             {
-                return -1;
+                return ERROR;
             }
 			DeleteRegistryEntries ();
 			return NO_ERROR;
@@ -116,7 +116,7 @@ namespace EclipsePluginInstaller
             try
             {
                 // if the file is being re-saved then the old file is being deleted first  
-                fs = new System.IO.FileStream(SavePath, FileMode.Create, FileAccess.Write);
+                fs = new FileStream(SavePath, FileMode.Create, FileAccess.Write);
                 const int Size = 128;
                 // save in 128 byte blocks  
                 var Buff = new byte[Size];
