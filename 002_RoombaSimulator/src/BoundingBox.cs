@@ -36,7 +36,7 @@ namespace Roomba_Simulator
         {
             BoundingBox.DXMaterial.Diffuse = BoundingBox.DXMaterial.Ambient = Color.FromArgb(200, 220, 220, 0);
 
-            DXMesh = Mesh.Box(GraphicsDevice, BoxRectangle.Width + 0.1f, 0.5f, BoxRectangle.Height + 0.1f);
+            DXMesh = Mesh.Box(GraphicsDevice, BoxRectangle.Width + 0.1f, Environment.OBSTACLE_HEIGHT, BoxRectangle.Height + 0.1f);
             DXMatrix = Matrix.Translation(BoxRectangle.X + BoxRectangle.Width / 2, 0.26f, BoxRectangle.Y + BoxRectangle.Height / 2);
         }
         #endregion
@@ -45,7 +45,7 @@ namespace Roomba_Simulator
         public bool Intersects(Vector2 RobotPos)
         {
             // The robot's radius and a little more, so that a robot put right against the box still touches it.
-            const float Reach = 0.5f + Environment.EPSILON;
+            const float Reach = Robot.RADIUS + Environment.EPSILON;
             float circleCenterDistX = (float)Math.Abs(RobotPos.X - BoxRectangle.X - BoxRectangle.Width / 2d);
             float circleCenterDistY = (float)Math.Abs(RobotPos.Y - BoxRectangle.Y - BoxRectangle.Height / 2d);
 

@@ -13,7 +13,6 @@ using ICSharpCode.SharpZipLib.Zip;
 using System.ComponentModel;
 using System.Threading;
 using System.Drawing;
-using SimulatorNamespace = Roomba_Simulator;
 
 namespace Roomba_Simulator
 {
@@ -232,15 +231,15 @@ namespace Roomba_Simulator
                     break;
                 case OpCode.START:
                     GUIHandler.AddToEventList(Opcode.ToString());
-                    SimulatorNamespace.Environment.ResetRobotToDefaultLocation();
+                    Environment.ResetRobotToDefaultLocation();
                     break;
                 case OpCode.SAFE:
                     GUIHandler.AddToEventList("SAFE");
-                    SimulatorNamespace.Environment.Robot.OI_Mode = Robot.OIMode.Safe;
+                    Environment.Robot.OI_Mode = Robot.OIMode.Safe;
                     break;
                 case OpCode.FULL:
                     GUIHandler.AddToEventList("FULL");
-                    SimulatorNamespace.Environment.Robot.OI_Mode = Robot.OIMode.Full;
+                    Environment.Robot.OI_Mode = Robot.OIMode.Full;
                     break;
                 default:
                     EventListOutput = " - Command Not Implemented - " + EventListOutput;
@@ -282,10 +281,10 @@ namespace Roomba_Simulator
         {
             string EventLogOutput = OpCode.SONG.ToString();
             int SongNumber = Parameters[0];
-            int NumOctects = Parameters[1];
-            byte[] Octects = new byte[NumOctects * 2];
-            Array.Copy(Parameters, 2, Octects, 0, NumOctects * 2);
-            Music.SetSong(SongNumber, Octects);
+            int NumNotes = Parameters[1];
+            byte[] Notes = new byte[NumNotes * 2];
+            Array.Copy(Parameters, 2, Notes, 0, NumNotes * 2);
+            Music.SetSong(SongNumber, Notes);
             EventLogOutput += " " + Parameters[0].ToString() + Music.GetSongString(SongNumber);
             GUIHandler.AddToEventList(EventLogOutput);
         }
@@ -334,7 +333,7 @@ namespace Roomba_Simulator
             RightWheelSpeed = (double)BitConverter.ToInt16(TwoBytes, 0) / 10;
             TwoBytes = new byte[2] { Parameters[3], Parameters[2] }; //High byte is sent first, so reverse the byte array.
             LeftWheelSpeed = (double)BitConverter.ToInt16(TwoBytes, 0) / 10;
-            SimulatorNamespace.Environment.Robot.SetSpeed(LeftWheelSpeed, RightWheelSpeed);
+            Environment.Robot.SetSpeed(LeftWheelSpeed, RightWheelSpeed);
             GUIHandler.AddToEventList(EventLogOutput + " Left: " + LeftWheelSpeed.ToString() + "cm/s Right: " + RightWheelSpeed.ToString() + "cm/s");
         }
         static private void ExecuteDrive(byte[] Parameters)
@@ -349,7 +348,7 @@ namespace Roomba_Simulator
             GUIHandler.AddToEventList(EventLogOutput + " Velocity: " + RobotVelocity.ToString() + "cm/s Radius: " + RobotRadius.ToString() + "cm");
             if (RobotVelocity == 0)
             {
-                SimulatorNamespace.Environment.Robot.StopRobot();
+                Environment.Robot.StopRobot();
                 return;
             }
             else if (RobotRadius == Int16.MaxValue / 10.0 || RobotRadius == Int16.MinValue / 10.0)
@@ -377,7 +376,7 @@ namespace Roomba_Simulator
                 LeftWheelSpeed = (RobotVelocity / RobotRadius) * (RobotRadius + (Robot.DIST_BETWEEN_WHEELS / 2));
                 RightWheelSpeed = (2 * RobotVelocity) - LeftWheelSpeed;
             }
-            SimulatorNamespace.Environment.Robot.SetSpeed(LeftWheelSpeed, RightWheelSpeed);
+            Environment.Robot.SetSpeed(LeftWheelSpeed, RightWheelSpeed);
         }
         static private void ExecuteWaitTime(byte[] Parameters)
         {
@@ -387,7 +386,7 @@ namespace Roomba_Simulator
             GUIHandler.AddToEventList(EventLogOutput + " " + Seconds.ToString() + " seconds");
             /* Handling this wait condition on another thread using thread sleeping can create */
             /* some odd errors and unpredictable behavior.  */
-            CurrentWaitCondition = new WaitCondition(Seconds, WaitType.Time, SimulatorNamespace.Environment.Robot);
+            CurrentWaitCondition = new WaitCondition(Seconds, WaitType.Time, Environment.Robot);
         }
         static private void ExecuteWaitDistance(byte[] Parameters)
         {
@@ -396,9 +395,9 @@ namespace Roomba_Simulator
             double Distance;
 
             TwoBytes = new byte[2] { Parameters[1], Parameters[0] }; //High byte is sent first, so reverse the byte array.
-            Distance = (double)BitConverter.ToInt16(TwoBytes, 0);
+            Distance = BitConverter.ToInt16(TwoBytes, 0);
             GUIHandler.AddToEventList(EventLogOutput + " " + Distance.ToString() + " millimeters");
-            CurrentWaitCondition = new WaitCondition(Distance, WaitType.Distance, SimulatorNamespace.Environment.Robot);
+            CurrentWaitCondition = new WaitCondition(Distance, WaitType.Distance, Environment.Robot);
         }
         static private void ExecuteWaitAngle(byte[] Parameters)
         {
@@ -407,9 +406,9 @@ namespace Roomba_Simulator
             double Angle;
 
             TwoBytes = new byte[2] { Parameters[1], Parameters[0] }; //High byte is sent first, so reverse the byte array.
-            Angle = (double)BitConverter.ToInt16(TwoBytes, 0);
+            Angle = BitConverter.ToInt16(TwoBytes, 0);
             GUIHandler.AddToEventList(EventLogOutput + " " + Angle.ToString() + " degrees");
-            CurrentWaitCondition = new WaitCondition(Angle, WaitType.Rotation, SimulatorNamespace.Environment.Robot);
+            CurrentWaitCondition = new WaitCondition(Angle, WaitType.Rotation, Environment.Robot);
         }
         #endregion
         #region Sensors
@@ -500,7 +499,7 @@ namespace Roomba_Simulator
         static private byte[] GetOIModeData()
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.OI_MODE]];
-            SensorData[0] = (byte)SimulatorNamespace.Environment.Robot.OI_Mode;
+            SensorData[0] = (byte)Environment.Robot.OI_Mode;
             return SensorData;
         }
         static private byte[] GetButtonsData()
@@ -517,7 +516,7 @@ namespace Roomba_Simulator
         static private byte[] GetVelocityData()
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.VELOCITY]];
-            Int16 Velocity = (Int16)((SimulatorNamespace.Environment.Robot.LeftWheelSpeed + SimulatorNamespace.Environment.Robot.RightWheelSpeed) / 2);
+            Int16 Velocity = (Int16)((Environment.Robot.LeftWheelSpeed + Environment.Robot.RightWheelSpeed) / 2);
             SensorData[1] = Convert.ToByte(Velocity & 0xFF);
             SensorData[0] = Convert.ToByte((Velocity >> 8) & 0xFF);
             return SensorData;
@@ -540,7 +539,7 @@ namespace Roomba_Simulator
         static private byte[] GetRightVelocityData()
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.RIGHT_VELOCITY]];
-            Int16 Velocity = (Int16)SimulatorNamespace.Environment.Robot.RightWheelSpeed;
+            Int16 Velocity = (Int16)Environment.Robot.RightWheelSpeed;
             SensorData[1] = Convert.ToByte(Velocity & 0xFF);
             SensorData[0] = Convert.ToByte((Velocity >> 8) & 0xFF);
             return SensorData;
@@ -548,7 +547,7 @@ namespace Roomba_Simulator
         static private byte[] GetLeftVelocityData()
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.LEFT_VELOCITY]];
-            Int16 Velocity = (Int16)SimulatorNamespace.Environment.Robot.LeftWheelSpeed;
+            Int16 Velocity = (Int16)Environment.Robot.LeftWheelSpeed;
             SensorData[1] = Convert.ToByte(Velocity & 0xFF);
             SensorData[0] = Convert.ToByte((Velocity >> 8) & 0xFF);
             return SensorData;
@@ -556,15 +555,15 @@ namespace Roomba_Simulator
         static private byte[] GetDistanceData()
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.DISTANCE]];
-            Int16 Distance = (Int16)SimulatorNamespace.Environment.Robot.DistanceTraveled;
-            SimulatorNamespace.Environment.Robot.DistanceTraveled = 0;
+            Int16 Distance = (Int16)Environment.Robot.DistanceTraveled;
+            Environment.Robot.DistanceTraveled = 0;
             SensorData[1] = Convert.ToByte(Distance & 0xFF);
             SensorData[0] = Convert.ToByte((Distance >> 8) & 0xFF);
             return SensorData;
         }
         static private byte[] GetCliffSignalData(Robot.CliffSensor Sensor)
         {
-            int SensorSignal = Robot.ConvertColorToSensorSignal(SimulatorNamespace.Environment.GetColorUnderCliffSensor(Sensor));
+            int SensorSignal = Robot.ConvertColorToSensorSignal(Environment.GetColorUnderCliffSensor(Sensor));
             byte[] SensorData = new byte[SensorDataBytes[Sensors.CLIFF_RIGHT_SIGNAL]];
             SensorData[1] = Convert.ToByte(SensorSignal & 0xFF);
             SensorData[0] = Convert.ToByte((SensorSignal >> 8) & 0xFF);
@@ -572,7 +571,7 @@ namespace Roomba_Simulator
         }
         static private byte[] GetCliffData(Robot.CliffSensor Sensor)
         {
-            bool SensorOn = Robot.ConvertColorToSensorBoolean(SimulatorNamespace.Environment.GetColorUnderCliffSensor(Sensor));
+            bool SensorOn = Robot.ConvertColorToSensorBoolean(Environment.GetColorUnderCliffSensor(Sensor));
             byte[] SensorData = new byte[SensorDataBytes[Sensors.CLIFF_FRONT_RIGHT]];
             SensorData[0] = SensorOn ? (byte)0x01 : (byte)0x00;
             return SensorData;
@@ -580,8 +579,8 @@ namespace Roomba_Simulator
         static private byte[] GetAngleData()
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.ANGLE]];
-            Int16 Angle = (Int16)SimulatorNamespace.Environment.Robot.DegreesRotated;
-            SimulatorNamespace.Environment.Robot.DegreesRotated = 0;
+            Int16 Angle = (Int16)Environment.Robot.DegreesRotated;
+            Environment.Robot.DegreesRotated = 0;
             SensorData[1] = Convert.ToByte(Angle & 0xFF);
             SensorData[0] = Convert.ToByte((Angle >> 8) & 0xFF);
             return SensorData;
@@ -590,9 +589,9 @@ namespace Roomba_Simulator
         {
             byte[] SensorData = new byte[SensorDataBytes[Sensors.BUMPS_AND_WHEEL_DROPS]];
             SensorData[0] = 0;
-            if ((SimulatorNamespace.Environment.Robot != null) && SimulatorNamespace.Environment.Robot.RightBumper)
+            if ((Environment.Robot != null) && Environment.Robot.RightBumper)
                 SensorData[0] += 0x01;
-            if ((SimulatorNamespace.Environment.Robot != null) && SimulatorNamespace.Environment.Robot.LeftBumper)
+            if ((Environment.Robot != null) && Environment.Robot.LeftBumper)
                 SensorData[0] += 0x02;
             return SensorData;
         }

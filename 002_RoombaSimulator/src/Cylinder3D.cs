@@ -22,7 +22,7 @@ namespace Roomba_Simulator
 
         internal override void Sim_DxReset(MDX3D.Device GraphicsDevice)
         {
-            DXMesh = MDX3D.Mesh.Cylinder(GraphicsDevice, Radius, Radius, 0.5f, 20, 1);
+            DXMesh = MDX3D.Mesh.Cylinder(GraphicsDevice, Radius, Radius, Environment.OBSTACLE_HEIGHT, 20, 1);
             ComputeBoundingBox();
             DXMaterials = new MDX3D.Material[1];
             DXMaterials[0] = new MDX3D.Material();

@@ -121,7 +121,7 @@ namespace Roomba_Simulator
                                 MinT = IInfo.Dist;
                                 FindMinT = false;
                             }
-                            if (IInfo.Dist < 0.5f + 0.0328084f)
+                            if (IInfo.Dist < Robot.RADIUS + Graphics.GU_PER_CM)
                             {
                                 //we have intersected.. point us away from the obstacle.. using the closest intersection angle found.
                                 AddedCollision = true;
@@ -155,9 +155,9 @@ namespace Roomba_Simulator
                         }
                         Vector2 CollisionAngle = new Vector2((float)Math.Cos(tmp), (float)Math.Sin(tmp));
                         CollisionAngles.Add(CollisionAngle);
-                        if (MinT < 0.5f)
+                        if (MinT < Robot.RADIUS)
                         {
-                            float Len = 0.5f - (float)MinT;
+                            float Len = Robot.RADIUS - (float)MinT;
                             Vector2 vTmp = -CollisionAngle;
                             vTmp.Multiply(Len);
                             Robot.Position += vTmp;
@@ -217,7 +217,7 @@ namespace Roomba_Simulator
         internal static Color GetColorUnderCliffSensor(Robot.CliffSensor Sensor)
         {
             double Angle = Robot.Rotation + Robot.CliffSensorAngles[Sensor];
-            return GetFloorColor(Robot.Position + new Vector2((float)Math.Cos(Angle), (float)Math.Sin(Angle)) * 0.5f, 3.0f);
+            return GetFloorColor(Robot.Position + new Vector2((float)Math.Cos(Angle), (float)Math.Sin(Angle)) * Robot.RADIUS, 3.0f);
         }
         private static double PutAngleInStandardForm(double Angle)
         {

@@ -37,7 +37,6 @@ namespace Roomba_Simulator
                     try
                     {
                         string OpenPath = Assembly.GetExecutingAssembly().Location;
-                        int LastBackSlashIndex = OpenPath.LastIndexOf('\\');
                         OpenPath = OpenPath.Substring(0, OpenPath.LastIndexOf('\\')) + "\\Resources\\Models\\Textures\\"; //Remove filename, open textures folder.
                         DXTextures[i] = TextureLoader.FromFile(GraphicsDevice, OpenPath + meshMaterialsX[i].TextureFilename, 0, 0, 0, 0,
                                                                 Format.A8R8G8B8, Pool.Default, Filter.Linear, Filter.Linear, 0);

@@ -23,12 +23,12 @@ namespace Roomba_Simulator
 
         internal override void Sim_DxReset(Device GraphicsDevice)
         {
-            DXMesh = Mesh.Box(GraphicsDevice, Width, .5f, Height);
+            DXMesh = Mesh.Box(GraphicsDevice, Width, Environment.OBSTACLE_HEIGHT, Height);
             ComputeBoundingBox();
 
             DXMaterials = new Material[1];
             DXMaterials[0] = new Material();
-            DXMaterials[0].Diffuse = DXMaterials[0].Ambient = (Color)MaterialColor;
+            DXMaterials[0].Diffuse = DXMaterials[0].Ambient = MaterialColor;
             DXTextures = new Texture[1];
         }
     }

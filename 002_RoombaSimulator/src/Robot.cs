@@ -274,7 +274,7 @@ namespace Roomba_Simulator
                 PositionChange -= Vector2.Dot(PositionChange, CollisionDirection) * CollisionDirection;
             }
 
-            PositionChange.Multiply((float)(Math.Abs(DistanceTravelled)) * 1f/30.48f);//cm To ft
+            PositionChange.Multiply((float)(Math.Abs(DistanceTravelled)) * Graphics.GU_PER_CM);//cm To ft
 
             Position += PositionChange;
             SetTranslation(new Vector3(Position.X, 0, Position.Y));
