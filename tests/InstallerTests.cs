@@ -55,7 +55,7 @@ namespace Tests
             Gui.Xdotool("sleep 2 key --delay 1000 Down Down Down Down Right Down Return");
 
             Assert.Equal(0, Run(Installer));
-            Assert.Equal(File.ReadAllText(Path.Combine(Root, "001_EclipsePluginInstaller", "src", "create.py")), File.ReadAllText(SitePackages(Python, "create.py")));
+            Assert.Equal(File.ReadAllText(Path.Combine(Root, "EclipsePluginInstaller", "src", "create.py")), File.ReadAllText(SitePackages(Python, "create.py")));
             Assert.Equal(Python, StoredPath());
         }
 

@@ -249,7 +249,7 @@ namespace Tests
             string ScriptFile = Path.Combine(Gui.TempFolder(), "drive.py");
             File.WriteAllText(ScriptFile, Script);
             ProcessStartInfo Info = new ProcessStartInfo("python3", ScriptFile) { UseShellExecute = false, RedirectStandardOutput = true };
-            Info.EnvironmentVariables["PYTHONPATH"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "001_EclipsePluginInstaller", "src");
+            Info.EnvironmentVariables["PYTHONPATH"] = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "EclipsePluginInstaller", "src");
             using (Process Python = Process.Start(Info))
             {
                 string[] Answers = Python.StandardOutput.ReadToEnd().Split();

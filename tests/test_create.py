@@ -4,7 +4,7 @@ import socket
 import sys
 import unittest
 
-sys.path.insert(0, os.path.join(os.path.dirname(__file__), '..', '001_EclipsePluginInstaller', 'src'))
+sys.path.insert(0, os.path.join(os.path.dirname(__file__), '..', 'EclipsePluginInstaller', 'src'))
 import create
 
 
